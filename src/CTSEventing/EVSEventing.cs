@@ -122,7 +122,7 @@ namespace MinoTia.EVS.CTSEventing
         /// <summary>
         /// Required on the wire: serializing a code system event with a null CodeSystemID fails.
         /// </summary>
-        [DataMember(IsRequired = true, Name = "CodeSystemID", Order = 1)] 
+        [DataMember(IsRequired = true, EmitDefaultValue = false, Name = "CodeSystemID", Order = 1)] 
         public string CodeSystemID
         {
             get
@@ -173,7 +173,7 @@ namespace MinoTia.EVS.CTSEventing
         /// <summary>
         /// Unlike CodeSystemID this member is optional, so a null ValueSetID is simply omitted.
         /// </summary>
-        [DataMember(Name = "ValueSetID", Order = 1)]
+        [DataMember(EmitDefaultValue = false, Name = "ValueSetID", Order = 1)]
         public string ValueSetID
         {
             get
