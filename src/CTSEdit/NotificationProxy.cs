@@ -73,8 +73,8 @@ namespace MinoTia.EVS.CTSEdit
 
             try
             {
-                // A failure to build the eventing service is only written to the console, leaving
-                // manager null while notifications can still be enabled.
+                // A failure to build the eventing service is written to the console and leaves
+                // manager null, which keeps notifications off.
                 try
                 {
                     manager = new NotificationManagerService();
@@ -84,14 +84,14 @@ namespace MinoTia.EVS.CTSEdit
                     Console.WriteLine(error.Message);
                 }
 
-                // A missing NotificationIndicator setting leaves notifications off; a value other
-                // than true or false makes bool.Parse throw, failing type initialization.
+                // A missing NotificationIndicator setting, or a value other than true or false,
+                // leaves notifications off.
                 string indicator = ConfigurationManager.ServiceAppSettings["NotificationIndicator"];
 
                 notificationInd = false;
 
-                if (indicator != null)
-                    notificationInd =bool.Parse(indicator);
+                if (indicator != null && manager != null)
+                    bool.TryParse(indicator, out notificationInd);
             }
             finally
             {
@@ -194,8 +194,8 @@ namespace MinoTia.EVS.CTSEdit
         }
 
        /// <summary>
-       /// Every failure here, including a null manager or serialization error, is swallowed so
-       /// background sends never surface to the editor.
+       /// Every failure here, such as a serialization error or a failed send, is written to the
+       /// console and not thrown, so background sends never surface to the editor.
        /// </summary>
        private void NotifyWorker(Object state)
        {
@@ -218,7 +218,10 @@ namespace MinoTia.EVS.CTSEdit
                    message = Message.CreateMessage(MessageVersion.Soap12WSAddressing10, actionValue, notification);
                    manager.FireSubscription(message);
                }
-               catch{ }
+               catch (Exception error)
+               {
+                   Console.WriteLine(error.Message);
+               }
            }
            finally
            {
