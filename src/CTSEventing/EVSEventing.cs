@@ -34,7 +34,7 @@ namespace MinoTia.EVS.CTSEventing
         /// Tracing wraps plain field assignment; the try/finally ensures the exit trace is written
         /// even if assignment throws.
         /// </summary>
-        public NotificaInfoRequest(NotificationInfo infoField, DateTime occuringTimeField)
+        public NotificaInfoRequest(NotificationInfo info, DateTime occuringTime)
         { 
             DateTime start = DateTime.UtcNow;
 
@@ -45,8 +45,8 @@ namespace MinoTia.EVS.CTSEventing
 
             try
             {
-                this.infoField = infoField;
-                this.occuringTimeField = occuringTimeField;
+                this.infoField = info;
+                this.occuringTimeField = occuringTime;
             }
             finally
             {
@@ -84,7 +84,7 @@ namespace MinoTia.EVS.CTSEventing
         }
 
 
-        public NotificationInfo(string operationField)
+        public NotificationInfo(string operation)
         {
             DateTime start = DateTime.UtcNow;
 
@@ -95,7 +95,7 @@ namespace MinoTia.EVS.CTSEventing
 
             try
             {
-                this.operationField = operationField;
+                this.operationField = operation;
             }
             finally
             {
@@ -136,8 +136,8 @@ namespace MinoTia.EVS.CTSEventing
             }
         }
 
-        public CodeSystemEventInfo(string operationField, string codeSystemId)
-            :base(operationField)
+        public CodeSystemEventInfo(string operation, string codeSystemId)
+            :base(operation)
         {
             DateTime start = DateTime.UtcNow;
 
@@ -186,8 +186,8 @@ namespace MinoTia.EVS.CTSEventing
             }
         }
 
-        public ValueSetIEventInfo(string operationField, string valueSetID)
-            :base(operationField)
+        public ValueSetIEventInfo(string operation, string valueSetID)
+            :base(operation)
         {
             DateTime start = DateTime.UtcNow;
 
