@@ -142,15 +142,13 @@ namespace MinoTia.EVS.CTSEdit
             {
                 if (notificationInd)
                 {
-                    CodeSystemEventInfo eventInfo = null;
                     // A null or empty ID sends nothing, so no event is ever published without an
                     // identifier.
                     if (!string.IsNullOrEmpty(codeSystemID))
                     {
-                        eventInfo = new CodeSystemEventInfo(operation, codeSystemID);
                         // Sending runs on a pool thread so the caller's edit never waits on
                         // subscribers; delivery order between events is not guaranteed.
-                        ThreadPool.QueueUserWorkItem(NotifyWorker, new NotificaInfoRequest(eventInfo, occuringTime));
+                        ThreadPool.QueueUserWorkItem(NotifyWorker, new NotificaInfoRequest(new CodeSystemEventInfo(operation, codeSystemID), occuringTime));
                     }
                 }
             }
@@ -176,11 +174,9 @@ namespace MinoTia.EVS.CTSEdit
             {
                 if (notificationInd)
                 {
-                    ValueSetIEventInfo eventInfo = null;
                     if (!string.IsNullOrEmpty(valueSetID))
                     {
-                        eventInfo = new ValueSetIEventInfo(operation, valueSetID);
-                        ThreadPool.QueueUserWorkItem(NotifyWorker, new NotificaInfoRequest(eventInfo, occuringTime));
+                        ThreadPool.QueueUserWorkItem(NotifyWorker, new NotificaInfoRequest(new ValueSetIEventInfo(operation, valueSetID), occuringTime));
                     }
                 }
             }
@@ -209,14 +205,12 @@ namespace MinoTia.EVS.CTSEdit
            try
            {
                NotificaInfoRequest notification = state as NotificaInfoRequest;
-               Message message;
                try
                {
                    string actionValue = "http://cts.notify.changes";
                    // SOAP 1.2 with WS-Addressing; the action URI is what subscribers match to
                    // recognise a change notification.
-                   message = Message.CreateMessage(MessageVersion.Soap12WSAddressing10, actionValue, notification);
-                   manager.FireSubscription(message);
+                   manager.FireSubscription(Message.CreateMessage(MessageVersion.Soap12WSAddressing10, actionValue, notification));
                }
                catch (Exception error)
                {
