@@ -87,7 +87,7 @@ namespace MinoTia.EVS.Tests
                 Assert.True(received.Wait(TimeSpan.FromSeconds(30)), "no envelope arrived");
                 MemoryStream body = new MemoryStream();
                 received.Result.Request.InputStream.CopyTo(body);
-                received.Result.Response.StatusCode = 202;
+                received.Result.Response.StatusCode = (int)HttpStatusCode.Accepted;
                 received.Result.Response.Close();
                 Assert.False(listener.GetContextAsync().Wait(TimeSpan.FromSeconds(1)), "a second envelope arrived");
 

@@ -30,7 +30,7 @@ namespace MinoTia.EVS.Stubs
                     Console.WriteLine(reader.ReadToEnd());
                 }
 
-                context.Response.StatusCode = 202;
+                context.Response.StatusCode = (int)HttpStatusCode.Accepted;
                 context.Response.Close();
             }
         }
